@@ -62,12 +62,13 @@ namespace KNmRoninBD
 
         /// <summary>
         /// Stores both values for later reconnects and opens a new channel. The previous channel is
-        /// replaced without being closed.
+        /// aborted first, as it may be broken.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null) { ((IClientChannel)com).Abort(); }
             com = new ServiceWrapper<IRoninWcfService>(valueA, valueB).Channel;
         }
 
@@ -121,9 +122,8 @@ namespace KNmRoninBD
             }
             catch (System.TimeoutException te)
             {
-                InicializaServer();
-                object dataxxx = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return dataxxx ?? DBNull.Value;
+                // The server may already have applied the delta, so it is not sent again.
+                throw new COMException(te.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -551,9 +551,8 @@ namespace KNmRoninBD
         }
 
         /// <summary>
-        /// Communication failures and timeouts reconnect and run the statement a second time.
-        /// Because the first attempt may already have reached the server, a non-idempotent
-        /// statement can run twice.
+        /// Communication failures reconnect and run the statement a second time. A timeout is not
+        /// retried, because the server may already have run the statement.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -580,12 +579,7 @@ namespace KNmRoninBD
             }
             catch (TimeoutException te)
             {
-                InicializaServer();
-                object[] paramIn1 = (object[])pDataIN;
-                object[] paramOut1;
-                int retorno1 = com.EjecutarSQL(paramIn1, out paramOut1, out pStError);
-                pDataOUT = (object)paramOut1;
-                return retorno1;
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

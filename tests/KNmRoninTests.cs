@@ -221,10 +221,13 @@ namespace KNmRoninBD.Tests
                 string error, printed = Printed(() =>
                     Assert.Equal("dsp|SELECT|1", records.AS_GetRecords("dsp", -1, out count, 0, "SELECT", ref param, ref owner)));
                 Assert.Contains("ProgramLogin", printed);
-                Assert.Same(DBNull.Value, updates.AS_ApplyUpdates("dsp", new byte[] { 1 }, 0, out count, ref owner));
-                Assert.Equal(0, sql.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-                Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente",
-                                Assert.Throws<COMException>(() => generic.Generic(new object[0], out dataOut)).Message);
+                // Under Mono the lost reply is a TimeoutException: what may already have run is not sent again.
+                const string inactive = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+                Assert.EndsWith(inactive, Assert.Throws<COMException>(() =>
+                    updates.AS_ApplyUpdates("dsp", new byte[] { 1 }, 0, out count, ref owner)).Message);
+                Assert.EndsWith(inactive, Assert.Throws<COMException>(() =>
+                    sql.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error)).Message);
+                Assert.EndsWith(inactive, Assert.Throws<COMException>(() => generic.Generic(new object[0], out dataOut)).Message);
                 records.Dispose();
                 updates.Dispose();
                 sql.Dispose();
