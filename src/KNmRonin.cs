@@ -100,13 +100,11 @@ namespace KNmRoninBD
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors,
                                         out int ErrorCount, ref object OwnerData)
         {
-            object retObj;
             try
             {
                 // A null result is returned as DBNull.Value so the COM caller receives a variant
                 // it can test instead of nothing.
-                retObj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return retObj ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (FaultException e)
             {
@@ -117,10 +115,9 @@ namespace KNmRoninBD
                 // Reconnect and retry once. An exception from the retry is not caught here and
                 // reaches the client as is.
                 InicializaServer();
-                object dataxxx = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return dataxxx ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
-            catch (System.TimeoutException te)
+            catch (TimeoutException te)
             {
                 // The server may already have applied the delta, so it is not sent again.
                 throw new COMException(te.GetType().FullName + Message);
@@ -142,7 +139,7 @@ namespace KNmRoninBD
             object[] ActualParams;
             // The contract takes object[]; a scalar value is wrapped in a one-element array, for
             // example 5 becomes { 5 }.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 ActualParams = (object[])Params;
             }
@@ -168,18 +165,18 @@ namespace KNmRoninBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object value1 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options,
+                value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options,
                                    CommandText, ref ActualParams, ref OwnerData);
                 Params = "";    //Siempre lo seteo para que no genere un error 80040E49 error en COM+ 
-                return value1;
+                return value;
             }
-            catch (TimeoutException te)
+            catch (TimeoutException)
             {
                 InicializaServer();
-                object value2 = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options,
+                value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options,
                                    CommandText, ref ActualParams, ref OwnerData);
                 Params = "";    //Siempre lo seteo para que no genere un error 80040E49 error en COM+ 
-                return value2;
+                return value;
             }
             catch (Exception e)
             {
@@ -346,7 +343,7 @@ namespace KNmRoninBD
                 object[] pDataIN = (object[])p_data_in;//el err 13 mismatch puede generarse directo en este asignacion, ej el tipo de variable recibido por KRON no es de tipo object[]
                 object[] pDataOUT;
                 int retorno = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
-                p_data_out = (object)pDataOUT;
+                p_data_out = pDataOUT;
                 return retorno;
             }
             catch (FaultException e)
@@ -393,7 +390,7 @@ namespace KNmRoninBD
             {
                 object[] pDataOUT_A;
                 int retorno = com.Generic(pDataIN_A, out pDataOUT_A);
-                pDataOUT = (object)pDataOUT_A;
+                pDataOUT = pDataOUT_A;
                 return retorno;
             }
             catch (FaultException e)
@@ -477,7 +474,7 @@ namespace KNmRoninBD
                 object[] avarDatosIn = (object[])pArrPrograma;
                 object[] avarDatosOut;
                 com.BuscarPathProgramaArreglo(avarDatosIn, pStParams, pStTipUsua, pStCodUsua, out avarDatosOut);
-                pDataOUT = (object)avarDatosOut;
+                pDataOUT = avarDatosOut;
             }
             catch (FaultException e)
             {
@@ -503,8 +500,7 @@ namespace KNmRoninBD
             {
                 object[] pDataIN_A = (object[])pDataIN;
 
-                int retorno = com.GenerarRMT(pDataIN_A);
-                return retorno;
+                return com.GenerarRMT(pDataIN_A);
             }
             catch (FaultException e)
             {
@@ -561,7 +557,7 @@ namespace KNmRoninBD
                 object[] paramIn = (object[])pDataIN;
                 object[] paramOut;
                 int retorno = com.EjecutarSQL(paramIn, out paramOut, out pStError);
-                pDataOUT = (object)paramOut;
+                pDataOUT = paramOut;
                 return retorno;
             }
             catch (FaultException e)
@@ -574,7 +570,7 @@ namespace KNmRoninBD
                 object[] paramIn = (object[])pDataIN;
                 object[] paramOut;
                 int retorno = com.EjecutarSQL(paramIn, out paramOut, out pStError);
-                pDataOUT = (object)paramOut;
+                pDataOUT = paramOut;
                 return retorno;
             }
             catch (TimeoutException te)
