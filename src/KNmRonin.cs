@@ -29,7 +29,7 @@ namespace KNmRoninBD
         /// Inactivity message appended to the exception type name when a call is not retried after
         /// a timeout or connection failure.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         #endregion
         #region Clases IDisposable, InicializaServer, Set_Appserver y OnChannelFaulted
 
@@ -120,7 +120,7 @@ namespace KNmRoninBD
             catch (TimeoutException te)
             {
                 // The server may already have applied the delta, so it is not sent again.
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -217,7 +217,7 @@ namespace KNmRoninBD
             catch (TimeoutException te)
             {
                 // Timeouts are not retried here, unlike AS_ApplyUpdates and AS_GetRecords.
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -242,7 +242,7 @@ namespace KNmRoninBD
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -267,7 +267,7 @@ namespace KNmRoninBD
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -292,7 +292,7 @@ namespace KNmRoninBD
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -320,7 +320,7 @@ namespace KNmRoninBD
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -399,11 +399,11 @@ namespace KNmRoninBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + InactivityMessage);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -426,11 +426,11 @@ namespace KNmRoninBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -450,11 +450,11 @@ namespace KNmRoninBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -482,11 +482,11 @@ namespace KNmRoninBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -508,11 +508,11 @@ namespace KNmRoninBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -534,11 +534,11 @@ namespace KNmRoninBD
             }
             catch (CommunicationException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + InactivityMessage);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
@@ -575,7 +575,7 @@ namespace KNmRoninBD
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + InactivityMessage);
             }
             catch (Exception e)
             {
